@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using PeakCaseMod;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;

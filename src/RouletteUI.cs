@@ -430,6 +430,7 @@ namespace PeakCaseMod
 
             triangleTex.Apply();
             GUI.DrawTexture(rect, triangleTex);
+            Destroy(triangleTex);
         }
 
         /// <summary>
@@ -477,6 +478,7 @@ namespace PeakCaseMod
             _phaseStartTime = -1f;
             _showResultTime = -1f;
             _closeStartTime = -1f;
+            foreach (Texture2D icon in _fallbackIcons.Values) Destroy(icon);
             _fallbackIcons.Clear();
         }
 

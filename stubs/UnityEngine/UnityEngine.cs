@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        // The objects that FindObjectsOfTypeAll finds: game objects and fonts, until destroyed.
+        // The objects that FindObjectsOfTypeAll finds: game objects, fonts and textures, until destroyed.
         internal static readonly List<Object> Live = new List<Object>();
         internal bool KeptOnLoad;
         private bool _destroyed;
@@ -79,7 +79,11 @@ namespace UnityEngine
     {
         private readonly Color[,] _pixels;
 
-        public Texture2D(int width, int height) => _pixels = new Color[width, height];
+        public Texture2D(int width, int height)
+        {
+            _pixels = new Color[width, height];
+            Live.Add(this);
+        }
 
         public static Texture2D whiteTexture { get; } = White();
 

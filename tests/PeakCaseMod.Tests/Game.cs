@@ -15,12 +15,13 @@ namespace PeakCaseMod.Tests
         public const float FRAME = 1f / 60f;
 
         /// <summary>
-        /// Starts a new game with nothing loaded, loads the plugin as the loader does and gives what
-        /// is logged from then on.
+        /// Starts a new game with no game objects or fonts loaded, loads the plugin as the loader
+        /// does and gives what is logged from then on. Textures, the built-in white one too, stay.
         /// </summary>
         public static StringWriter Load()
         {
-            foreach (Object obj in Resources.FindObjectsOfTypeAll<Object>()) Object.Destroy(obj);
+            foreach (Object obj in Resources.FindObjectsOfTypeAll<Object>())
+                if (!(obj is Texture)) Object.Destroy(obj);
             var log = new StringWriter();
             Console.SetOut(log);
             new GameObject("Plugins").AddComponent<CasePlugin>();

@@ -12,6 +12,9 @@ namespace PeakCaseMod.Tests
         public void RouletteFadesInStopsOnTheWinnerShowsTheResultAndFadesOut()
         {
             var log = Game.Load();
+            // The built-in white texture is made on first use, so it is not counted.
+            int Textures() => Resources.FindObjectsOfTypeAll<Texture2D>().Count(texture => texture != Texture2D.whiteTexture);
+            int texturesBefore = Textures(), texturesMost = 0;
             RouletteUI.Instance.ShowRoulette(null);
             string winner = Game.Winner(log);
 
@@ -19,6 +22,7 @@ namespace PeakCaseMod.Tests
             List<Drawn> result = null;
             Engine.Run(Game.FRAME, () =>
             {
+                texturesMost = System.Math.Max(texturesMost, Textures());
                 if (GUI.ThisFrame.Count > 0) overlayAlphas.Add(GUI.ThisFrame[0].color.a);
                 if (result == null && GUI.ThisFrame.Any(drawn => drawn.text == "Closes in 3 sec...")) result = GUI.ThisFrame.ToList();
                 return RouletteUI.Instance.IsActive;
@@ -27,6 +31,8 @@ namespace PeakCaseMod.Tests
             Assert.True(overlayAlphas.First() < 0.04f);
             Assert.Equal(0.4f, overlayAlphas.Max(), 3);
             Assert.True(overlayAlphas.Last() < 0.04f);
+            // No more textures live than one icon for each item name: the marker's are not kept.
+            Assert.True(texturesMost - texturesBefore <= LootTable.Items.Count);
 
             Assert.Equal(new[] { winner, "Closes in 3 sec..." }, result.Where(drawn => drawn.text != null).TakeLast(2).Select(drawn => drawn.text));
             Drawn marker = result.Single(drawn => drawn.rect.width == 4f);

@@ -151,8 +151,7 @@ namespace PeakCaseMod
             // = 2520. At that offset the first visible slot holds item 18 and the middle of the
             // five slots holds item 20. That middle slot spans x 280..420 in the 700-wide strip
             // and is centred on the marker at 350.
-            float centerOffset = (winnerIndex - 2) * ITEM_WIDTH; // Center on third visible slot
-            _targetScrollOffset = centerOffset;
+            _targetScrollOffset = (winnerIndex - 2) * ITEM_WIDTH; // Center on third visible slot
 
             CasePlugin.Logger.LogInfo($"[RouletteUI] Roulette started. Winner: {_wonItem.ItemName}");
         }
@@ -339,8 +338,7 @@ namespace PeakCaseMod
             float markerHeight = 20f;
 
             // This keeps the configured arrow colour but follows the current fade alpha.
-            Color markerColor = new Color(LootTable.ArrowColor.r, LootTable.ArrowColor.g, LootTable.ArrowColor.b, _uiAlpha);
-            GUI.color = markerColor;
+            GUI.color = new Color(LootTable.ArrowColor.r, LootTable.ArrowColor.g, LootTable.ArrowColor.b, _uiAlpha);
 
             DrawTriangle(new Rect(markerX - 10, rouletteY - markerHeight - 5, 20, markerHeight), true);
             DrawTriangle(new Rect(markerX - 10, rouletteY + ITEM_HEIGHT + 5, 20, markerHeight), false);
